@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class ABTesting : MonoBehaviour {
+
+    public int ngroups;
+    public int[] repartitions;
+
+    int group_ = 0;
+    public int group {
+        get {
+            // Group 0 doubles as "not yet assigned", so users placed in group 0 are re-read from
+            // PlayerPrefs on each access, though the stored group stays the same.
+            if(group_ == 0) {
+                group_ = PlayerPrefs.GetInt("abtesting_group");
+                if(group_ == 0) {
+                    int N = 0;
+                    foreach(var x in repartitions)
+                        N += x;
+                    // A weighted pick: r falls in group i's slice of the repartitions sum.
+                    // repartitions needs at least ngroups entries.
+                    int r = Random.Range(0, N);
+                    for(int i = 0; i < ngroups; i++) {
+                        if(r < repartitions[i]) {
+                            group_ = i;
+                            break;
+                        }
+                        r -= repartitions[i];
+                    }
+                    PlayerPrefs.SetInt("abtesting_group", group_);
+                    PlayerPrefs.Save();
+                }
+            }
+            return group_;
+        }
+    }
+
+    public string version;
+
+    void Awake() {
+        PluginScript.Instance.track("ABTesting/group" + group + "/version" + version);
+    }
+}

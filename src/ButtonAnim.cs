@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// This behaviour has no logic yet.
+/// </summary>
+public class ButtonAnim : MonoBehaviour {
+
+    // Use this for initialization
+    void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

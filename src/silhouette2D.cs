@@ -1,0 +1,66 @@
+using UnityEngine;
+using UnityEngine.Sprites;
+using UnityEngine.UI;
+
+/// <summary>
+/// Adds vertices for the points of every collider path, taken as 0 to 1 coordinates within the
+/// drawing rect.
+/// </summary>
+public class silhouette2D : MaskableGraphic
+{
+    public PolygonCollider2D col;
+    public Sprite s;
+
+    override public Texture mainTexture
+    {
+        get
+        {
+            if (s == null)
+            {
+                if (material != null && material.mainTexture != null)
+                {
+                    return material.mainTexture;
+                }
+                return s_WhiteTexture;
+            }
+
+            // The sprite texture takes precedence; the material texture or white is used only when
+            // no sprite is set.
+            return s.texture;
+        }
+    }
+
+    protected override void OnPopulateMesh(VertexHelper toFill)
+    {
+        toFill.Clear();
+        Vector4 drawingDimensions = GetDrawingDimensions();
+        Vector4 spriteUV = s != null ? DataUtility.GetOuterUV(s) : Vector4.zero;
+        int n = 0;
+
+        for (int i = 0; i < col.pathCount; i++)
+        {
+            Vector2[] pts = col.GetPath(i);
+
+            foreach (Vector2 pt in pts)
+                toFill.AddVert(appuv(drawingDimensions, pt), color, Vector2.zero);
+            n += pts.Length;
+        }
+    }
+
+    private Vector2 appuv(Vector4 spriteUV, Vector2 ptUV)
+    {
+        return new Vector2((1 - ptUV.x) * spriteUV.x + ptUV.x * spriteUV.z, (1 - ptUV.y) * spriteUV.y + ptUV.y * spriteUV.w);
+    }
+
+    private Vector4 GetDrawingDimensions() //copied from graphic
+    {
+        Vector4 vector4 = (Object)this.s == (Object)null ? Vector4.zero : DataUtility.GetPadding(this.s);
+        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.zero : new Vector2(this.s.rect.width, this.s.rect.height);
+        Rect pixelAdjustedRect = this.GetPixelAdjustedRect();
+        int num1 = Mathf.RoundToInt(vector2.x);
+        int num2 = Mathf.RoundToInt(vector2.y);
+        Vector4 vector41 = new Vector4(vector4.x / (float)num1, vector4.y / (float)num2, ((float)num1 - vector4.z) / (float)num1, ((float)num2 - vector4.w) / (float)num2);
+        vector41 = new Vector4(pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.x, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.y, pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.z, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.w);
+        return vector41;
+    }
+}
