@@ -116,6 +116,8 @@ public class Cell : MonoBehaviour, IEventSystemHandler, IPointerClickHandler, ID
 				} else {
 					spriteY.sprite = g.bgSum_left_off;
 				}
+			} else {
+				decorate();
 			}
 		}
 	}

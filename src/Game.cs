@@ -533,6 +533,7 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 	void Start ()
 	{
 		if (!captureAll && generatorScene) {
+			coins = all_coins;
 			for (int z = 0; z < 500; z++) {
 				// Tool mode writes 500 random levels in the stored 'H<hidden>L<level>' format that
 				// loadlevel reads. Sizes cycle through the range 12 to 23.

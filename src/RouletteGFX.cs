@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Sprites;
 
 /// <summary>
 /// Radial wheel of coloured slices, each sized by its weight; the outer ring between partext and 1
@@ -41,7 +42,7 @@ public class RouletteGFX : MaskableGraphic
 
 		Vector4 v = GetDrawingDimensions();
 
-		Vector4 uv = (s != null) ? Sprites.DataUtility.GetOuterUV(s) : Vector4.zero;
+		Vector4 uv = (s != null) ? DataUtility.GetOuterUV(s) : Vector4.zero;
 		// toutes les couleurs doivents ont le même poids, ou alors elle en auront pas la même aire
 
 		// somme les poids
@@ -118,7 +119,7 @@ public class RouletteGFX : MaskableGraphic
 	}
 
 	Vector4 GetDrawingDimensions() {
-		Vector4 padding = (s == null) ? Vector4.zero : Sprites.DataUtility.GetPadding(s);
+		Vector4 padding = (s == null) ? Vector4.zero : DataUtility.GetPadding(s);
 		Vector2 size = (s == null) ? Vector2.zero : new Vector2(s.rect.width, s.rect.height);
 
 		Rect r = GetPixelAdjustedRect();
