@@ -13,7 +13,9 @@ public static class OtherScenes
     static GameObject Canvas(string name)
     {
         var c = Go(name, (Transform)null);
-        Add<CanvasScaler>(c);
+        var cs = Add<CanvasScaler>(c);
+        cs.referenceResolution = new Vector2(1080, 1920);
+        cs.matchWidthOrHeight = 0.5f;
         return c;
     }
 
@@ -45,6 +47,10 @@ public static class OtherScenes
         Stretch(screen.gameObject);
         Stretch(Image("background", screen.gameObject, "intro_background").gameObject);
 
+        var title = Text("title", screen.gameObject, "");
+        Size(title.gameObject, 1000, 200, 0, 850);
+        Translated(title, "res_more_games");
+
         var scroll = Go("ScrollView", screen.gameObject);
         Size(scroll, 1000, 1400, 0, 100);
         Add<IntroScreenPositionScrollView>(scroll);
@@ -68,8 +74,15 @@ public static class OtherScenes
         }
         screen.buttons = buttons;
 
-        var play = Button("play", screen.gameObject, screen, "Continue", "Play");
+        var play = Button("play", screen.gameObject, screen, "Continue", "");
         Size(play.gameObject, 600, 200, 0, -800);
+        Translated(play.GetComponentInChildren<Text>(), "res_play");
+    }
+
+    // A label filled from the translations.
+    static void Translated(Text t, string key)
+    {
+        Add<TextTranslation>(t.gameObject, tt => { tt.key = key; tt.lbl = t; });
     }
 
     // Tool scene: Game in generator mode writes 500 random levels to Assets/Scripts/Editor/.

@@ -298,8 +298,8 @@ public static class Commands
         var g = c as Graphic;
         if (g != null && g.color.a < 1f)
             sb.Append(" alpha=").Append(g.color.a.ToString("0.##", CultureInfo.InvariantCulture));
-        // Plain images and texts make one quad each; the mesh size is shown for the other graphics.
-        if (g != null && g.GetType() != typeof(Image) && g.GetType() != typeof(RawImage) && g.GetType() != typeof(Text))
+        // A plain image or text is one quad (4 vertices, 2 triangles); other meshes are shown.
+        if (g != null && !(g.meshVertexCount == 4 && g.meshTriangleCount == 2) && g.meshVertexCount + g.meshTriangleCount > 0)
             sb.Append(" mesh=").Append(g.meshVertexCount).Append('v').Append(g.meshTriangleCount).Append('t');
     }
 }

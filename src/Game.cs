@@ -259,7 +259,6 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 				cells [x, y].value = cells [x, y].solution;
 			}
 		}
-		cellContentChanged (true);
 	}
 
 	/// <summary>
@@ -303,7 +302,6 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 		int x1 = xxs [index];
 		int y1 = yys [index];
 		cells [x1, y1].value = cells [x1, y1].solution;
-		cellContentChanged (true);
 	}
 
 	/// <summary>

@@ -71,7 +71,7 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object o)
         {
-            if (!destroyQueue.Contains(o)) destroyQueue.Add(o);
+            if (destroyQueued.Add(o)) destroyQueue.Add(o);
         }
 
         /// <summary>OnDisable, then OnDestroy on what was awoken; the object then equals null.</summary>
@@ -82,7 +82,7 @@ namespace UnityEngine
             {
                 if (go.activeInHierarchy) ActiveChanged(go, false);
                 SendDestroy(go);
-                go.transform.Detach();
+                if (go.transform.parent != null) emptied.Add(go.transform.parent);   // left by Compact
                 MarkDestroyed(go);
             }
             else if (o is Transform)
@@ -115,8 +115,14 @@ namespace UnityEngine
             for (int i = 0; i < go.transform.childCount; i++) MarkDestroyed(go.transform.GetChild(i).gameObject);
         }
 
+        static readonly HashSet<Transform> emptied = new HashSet<Transform>(ReferenceEqualityComparer.Instance);
+
+        /// <summary>Drops destroyed objects from the lists and from their parents' children (in one pass
+        /// per parent, since a frame may destroy many thousands of siblings).</summary>
         static void Compact()
         {
+            foreach (Transform p in emptied) p.DropDestroyedChildren();
+            emptied.Clear();
             objects.RemoveAll(go => go.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
         }

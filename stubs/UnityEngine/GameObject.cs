@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: GameObject (components, activation, Find, SendMessage).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -64,6 +65,8 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
+        static readonly Dictionary<Type, Type[]> required = new Dictionary<Type, Type[]>();
+
         public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform))
@@ -72,8 +75,11 @@ namespace UnityEngine
                 return transform;
             }
             if (typeof(Transform).IsAssignableFrom(type)) return null;
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+            if (!required.TryGetValue(type, out Type[] needs))
+                required[type] = needs = type.GetCustomAttributes(typeof(RequireComponent), true)
+                    .Select(a => ((RequireComponent)a).m_Type0).ToArray();
+            foreach (Type t in needs)
+                if (GetComponent(t) == null) AddComponent(t);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             if (c is MonoBehaviour b) EngineHost.Added(b);

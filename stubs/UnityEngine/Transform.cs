@@ -48,6 +48,8 @@ namespace UnityEngine
             m_Parent = null;
         }
 
+        internal void DropDestroyedChildren() => children.RemoveAll(c => c.destroyed);
+
         internal void AttachTo(Transform parent)
         {
             m_Parent = parent;
