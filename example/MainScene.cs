@@ -45,7 +45,7 @@ public static class MainScene
         var share = Panel("Share", canvas);
 
         var achievementsPanel = Achievements(achievements, data);
-        Home(home, data, quit, achievementsPanel);
+        var play = Home(home, data, quit, achievementsPanel);
         var page = PackSelector(packSelector, data, cam, bgs, ui);
         LevelSelector(levelSelector, data, page, cam, bgs);
         var game = InGame(ingame, data, cam, canvas.GetComponent<CanvasScaler>());
@@ -65,6 +65,8 @@ public static class MainScene
         pt.c = cam;
         pt.speed = 1;
         pt.color_shadow = new Color(0, 0, 0, 0.5f);
+        // The page turns when the player leaves the home screen.
+        On(play, pt, "StartAnimate");
 
         Add<AdsControl>(menus).ads = Add<AdsSprite>(banner.gameObject);
         Add<EnableOnMoneyChange>(data.gameObject).g = money.gameObject;
@@ -174,7 +176,7 @@ public static class MainScene
 
     // Home: title, logo silhouette, roulette, waves, play, achievements (with its badge), sound, music, quit,
     // sign-in state and the help pages.
-    static void Home(GameObject home, Data data, GameObject quit, GameObject achievementsPanel)
+    static Button Home(GameObject home, Data data, GameObject quit, GameObject achievementsPanel)
     {
         Label("Title", home, "app_name");
         var logo = Go("Logo", home);
@@ -212,6 +214,7 @@ public static class MainScene
 
         var bar = Add<Scrollbar>(Go("HelpPages", home));
         Add<PagedScrollBar>(bar.gameObject, p => { p.number = 3; p.s = bar; });
+        return play;
     }
 
     static void VolumeButton(string name, GameObject parent, Data data, string pref)
@@ -304,7 +307,10 @@ public static class MainScene
         d.mixMePrice = Text("Price", mix, "");
         var coin = Image("Coin", mix, "coin");
         Size(coin.gameObject, 60, 60);
-        Add<agauche>(coin.gameObject, a => { a.de = d.mixMePrice.rectTransform; a.baseSize = coin.rectTransform; });
+        // The coin's size is kept by a hidden reference rect, since agauche moves the coin's own rect.
+        var coinSize = Size(Go("CoinSize", mix), 60, 60);
+        coinSize.gameObject.SetActive(false);
+        Add<agauche>(coin.gameObject, a => { a.de = d.mixMePrice.rectTransform; a.baseSize = coinSize; });
         return d;
     }
 

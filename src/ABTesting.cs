@@ -8,11 +8,11 @@ public class ABTesting : MonoBehaviour {
     int group_ = 0;
     public int group {
         get {
-            // Group 0 doubles as "not yet assigned", so users placed in group 0 are re-read from
-            // PlayerPrefs on each access, though the stored group stays the same.
+            // Group 0 is re-read from PlayerPrefs on each access; a group is drawn only when none
+            // is stored yet.
             if(group_ == 0) {
                 group_ = PlayerPrefs.GetInt("abtesting_group");
-                if(group_ == 0) {
+                if(!PlayerPrefs.HasKey("abtesting_group")) {
                     int N = 0;
                     foreach(var x in repartitions)
                         N += x;

@@ -98,10 +98,8 @@ public class Difficultys : MonoBehaviour {
         float f = nv(v),t;
         if(decaled) {
             if(Mathf.Abs(f) > 0.5f) {
-                difficultys.ForEach(x=> {
-                    x.currentPosition = x.targetPosition;
-                    x.targetPosition += Mathf.Sign(f);
-                });
+                // The pages follow the current difficulty, so the swipe sets it as the buttons do.
+                Data.I.currentDifficulty.val -= (int)Mathf.Sign(f);
                 t = Mathf.Abs(f);
             } else {
                 difficultys.ForEach(x=> {

@@ -930,6 +930,7 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 	{
 		if (pause && enabled && !Data.I.FromVideoReward) {
 			pauseGO.SetActive (true);
+			Pause ();
 		}
 		Data.I.FromVideoReward = false;
 	}

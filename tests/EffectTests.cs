@@ -1,0 +1,101 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EffectTests : GameTest
+{
+    const string Home = "Canvas/Menus/Home/";
+    const string Packs = "Canvas/Menus/PackSelector/";
+    const string Levels = "Canvas/Menus/LevelSelector/Scroll/Container/";
+
+    static RectTransform Rect(string path) => Find<RectTransform>(path);
+
+    [Fact]
+    public void HomeRouletteSilhouetteAndWavesBuildTheirMeshesAndTheWavesDrift()
+    {
+        Start.Scene("2");
+        string home = Screen(Home.TrimEnd('/'));
+        Assert.Contains("Roulette mesh=308v132t", home);
+        Assert.Contains("Logo mesh=8v0t", home);
+        Assert.Matches(@"Waves mesh=(48|52|56|60|64|68|72)v\d+t", home);
+        var wave = Find<vaguelette>(Home + "Waves").vagues[0].pts;
+        float x = wave[0].x;
+        Run("wait 0.5");
+        Assert.NotEqual(x, wave[0].x);
+    }
+
+    [Fact]
+    public void PlayArrowJumpsAndHelpPagesSnapToTheNearestPage()
+    {
+        Start.Scene("2");
+        var heights = Enumerable.Range(0, 12).Select(_ => { Run("wait 0.1"); return Rect(Home + "Play/Arrow").anchoredPosition.y; }).ToList();
+        Assert.Contains(0f, heights);
+        Assert.InRange(heights.Max(), 60f, 80f);
+        var pages = Find<Scrollbar>(Home + "HelpPages");
+        pages.value = 0.4f;
+        Run("wait 0.3");
+        Assert.Equal(0.5f, pages.value);
+    }
+
+    [Fact]
+    public void LevelListScrollShrinksLevelsLeavingTheBandAndScrollsTheBackground()
+    {
+        Start.Scene("2");
+        Run("click " + Home + "Play");
+        Run("click " + Packs + "Difficultys/Difficulty/Scroll/Container/Pack");
+        Run("wait 0.5");
+        Assert.Equal(Vector3.one, Rect(Levels + "Level1").localScale);
+        Assert.Equal(Vector3.zero, Rect(Levels + "Level2(Clone)[4]").localScale);
+        Run("drag Canvas/Menus/LevelSelector/Scroll Canvas/Menus/LevelSelector/Bottom");
+        Run("wait 0.5");
+        Assert.Equal(Vector3.zero, Rect(Levels + "Level1").localScale);
+        Assert.Equal(Vector3.one, Rect(Levels + "Level2(Clone)[4]").localScale);
+        Assert.True(Find<RawImage>("Canvas/Background").uvRect.y > 0.3f);
+    }
+
+    [Fact]
+    public void PackWheelDragMovesItsDottedLinkedPacksAndSpinsOn()
+    {
+        Start.Scene("2");
+        Run("click " + Home + "Play");
+        Assert.Contains("Dots mesh=24v12t", Screen(Packs + "PacksWheel"));
+        var first = Rect(Packs + "PacksWheel/PackPrefab(Clone)[0]");
+        Assert.Equal(0.75f, first.localScale.x);
+        Run("drag " + Packs + "PacksWheel " + Packs + "Difficultys/Difficulty/Bottom");
+        float y = first.localPosition.y;
+        Assert.True(y < -504f);
+        Assert.True(first.localScale.x < 0.75f);
+        Run("wait 0.5");
+        Assert.True(first.localPosition.y < y);
+    }
+
+    [Fact]
+    public void MixCoinSitsRightOfThePriceAndPaletteCellsFillTheBar()
+    {
+        Start.Scene("2");
+        Assert.Equal(new Vector2(200, 200), Find<GridLayoutGroup>("Canvas/InGame/Coins").cellSize);
+        Run("click " + Home + "Play");
+        string mix = Packs + "Difficultys/Difficulty(Clone)[3]/Mix/";
+        Assert.Equal(Rect(mix + "Price").offsetMax.x, Rect(mix + "Coin").offsetMin.x);
+        Assert.Equal(new Vector2(60, 60), Rect(mix + "Coin").rect.size);
+    }
+
+    [Fact]
+    public void GoodJobExplodesParticlesThatFadeAndSwaysTheNextArrow()
+    {
+        Start.Scene("2");
+        FirstLevel.Finish();
+        Run("wait 4.2");
+        var particles = Find<Particule>("Canvas/Menus/GoodJob/Particles");
+        Assert.Equal(60, particles.count);
+        Assert.Contains("mesh=180v60t", Screen("Canvas/Menus/GoodJob/Particles"));
+        float x = Rect("Canvas/Menus/GoodJob/Next/Arrow").anchoredPosition.x;
+        Run("wait 2");
+        Assert.Equal(0, particles.count);
+        Assert.DoesNotContain("mesh=", Screen("Canvas/Menus/GoodJob/Particles"));
+        float x2 = Rect("Canvas/Menus/GoodJob/Next/Arrow").anchoredPosition.x;
+        Assert.NotEqual(x, x2);
+        Assert.InRange(x2, -80f, 0f);
+    }
+}
