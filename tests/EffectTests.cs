@@ -33,6 +33,7 @@ public class EffectTests : GameTest
         Assert.Contains(0f, heights);
         Assert.InRange(heights.Max(), 60f, 80f);
         var pages = Find<Scrollbar>(Home + "HelpPages");
+        // The stand-in Scrollbar takes no drag: the value a drag would leave between two pages.
         pages.value = 0.4f;
         Run("wait 0.3");
         Assert.Equal(0.5f, pages.value);
@@ -52,6 +53,18 @@ public class EffectTests : GameTest
         Assert.Equal(Vector3.zero, Rect(Levels + "Level1").localScale);
         Assert.Equal(Vector3.one, Rect(Levels + "Level2(Clone)[4]").localScale);
         Assert.True(Find<RawImage>("Canvas/Background").uvRect.y > 0.3f);
+    }
+
+    [Fact]
+    public void PlayTakesTheScreenSnapshotThePageTurnFolds()
+    {
+        Start.Scene("2");
+        var turn = Find<PageTransition>("Canvas/PageTransition");
+        Assert.Null(turn.mainTexture);
+        Run("click " + Home + "Play");
+        var snapshot = Assert.IsType<RenderTexture>(turn.mainTexture);
+        Assert.Equal((1080, 1920), (snapshot.width, snapshot.height));
+        Assert.Contains("PageTransition mesh=58v82t", Screen());
     }
 
     [Fact]

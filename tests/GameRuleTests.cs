@@ -36,7 +36,9 @@ public class GameRuleTests : GameTest
         Data.I.LoadLevel(9, 0, 0); // "H" level: its mask hides the keys of cells 8 and 10
         Run("wait 0.1");
         Assert.Equal(new[] { 0, 11, 0, 3 }, new[] { C(8).sumX, C(9).sumX, C(10).sumX, C(13).sumY });
-        Data.I.LoadLevel(44, 0, 1); // first row 5 5 2, coins 10 5 2 1
+        Data.I.LoadLevel(44, 0, 1); // rows 5 5 2|5 0 2|5 10 1: a run ends at its first gap
+        Run("wait 0.1");
+        Assert.Equal((5, 10), (C(9).sumX, C(21).sumX));
         Data.I.game.ShowInfo(2, 1);
         Assert.EndsWith("\\n12=10+1+1\\n12=5+5+2\\n\"", Screen("Canvas/InGame/Info").Trim());
     }
@@ -65,7 +67,9 @@ public class GameRuleTests : GameTest
     {
         var g = Level1();
         C(14).value = 2;
+        var wrong = C(14).last;
         g.HintIntelligent();
+        Assert.Same(wrong, C(14).last);
         Assert.Equal(new[] { 2, 5, 5, 2 }, new[] { 14, 16, 21, 27 }.Select(i => C(i).value));
     }
 

@@ -112,7 +112,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void FrenchTranslatesTheLabelsAndKeepsTheStandardFont()
+    public void FrenchTranslatesTheLabelsAndRussianTakesTheCustomFont()
     {
         var before = TextManager.translate.systemLanguage;
         Start.Scene("2");
@@ -123,6 +123,8 @@ public class ServiceTests : GameTest
             Assert.Contains("\"Jouer\"", Screen("Canvas/Menus/Home/Play"));
             Assert.Contains("\"Finir 2 niveaux\"", Screen("Canvas/Achievements/Panel/Items/Item"));
             Assert.Equal("font_standard", Find<Text>("Canvas/Menus/Home/Play/Text").font.name);
+            TextManager.SetLanguage(SystemLanguage.Russian);
+            Assert.Equal("font_custom", Find<Text>("Canvas/Menus/Home/Play/Text").font.name);
         }
         finally
         {
@@ -165,7 +167,7 @@ public class ServiceTests : GameTest
     // Seed 0 places the player in group 1, seed 1 in group 0.
     [Theory]
     [InlineData(0)]
-    [InlineData(1, Skip = "src-joins.md: ABTesting takes a stored group 0 for 'no group' and picks again at each launch")]
+    [InlineData(1)]
     public void ABGroupIsStoredAndKeptAtTheNextLaunches(int seed)
     {
         Random.InitState(seed);

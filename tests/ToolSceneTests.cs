@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 public class ToolSceneTests : GameTest
@@ -11,6 +10,7 @@ public class ToolSceneTests : GameTest
     [Fact]
     public void GeneratorWritesFiveHundredLevelsTheGameCanLoad()
     {
+        string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "Assets"));
         UnityEngine.Random.InitState(7);
         try
@@ -30,12 +30,13 @@ public class ToolSceneTests : GameTest
             Start.Scene("2");
             Data.I.strlevels[0] = levels[0];
             FirstLevel.Open();
-            // Level 1 becomes the first generated level: a board far bigger than level 1's own.
-            Assert.Fail(Screen("Canvas/InGame/GameArea/Movable/Grid").Split("cell[").Length + " " + levels[0]);
+            // Level 1 becomes the first generated level: one cell per place of its hidden-key mask.
+            var mask = levels[0].Substring(1).Split('L')[0].Split('|');
+            Assert.Equal(mask.Length * mask[0].Split(' ').Length + 1, Screen("Canvas/InGame/GameArea/Movable/Grid").Split("cell[").Length);
         }
         finally
         {
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
             UnityEngine.Random.InitState(Environment.TickCount);
         }
     }
