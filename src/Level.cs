@@ -47,7 +47,8 @@ public class Level : MonoBehaviour, Hidable {
     }
 
     private void LevelDone_onchange(int difficulty2, int pack2, int level2,bool done) {
-        if (level2 == indice && difficulty == difficulty2 && pack == pack2)
+        // A level's lock reads whether the level before it is done, so that level's change counts too.
+        if ((level2 == indice || level2 == indice - 1) && difficulty == difficulty2 && pack == pack2)
             setState();
     }
     void setState() {

@@ -109,6 +109,7 @@ public class MenuTests : GameTest
         Assert.True(Shown("Canvas/Locked"));
         Run("click Canvas/Locked/OK");
         Data.I.LevelDone[0, 0, 0] = true;
+        Assert.Contains("\"02\"", Screen(Levels + "Level2"));
         Data.I.currentLevel[0, 0] = 1;
         Assert.Contains("Level1 sprite=level_a_done_0 [button]\n  Text \"01\"", Screen(Levels + "Level1"));
         Assert.Contains("sprite=level_b_current_0", Screen(Levels + "Level2"));
