@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static SceneKit;
 
@@ -142,7 +143,7 @@ public static class MainScene
         d.signout_ = new GameObject[0];
         d.sfx_money = Clip("sfx_money", 0.5f);
         d.strlevels = File.ReadAllLines(EngineHost.DataFile("levels.txt")).Where(l => l.Trim() != "").ToArray();
-        d.nbr_packs = new[] { 1, 1, 1, 1, 1 };
+        d.nbr_packs = new[] { 3, 2, 2, 2, 2 };
         d.achi_finish_pack = "achi_finish_pack";
         d.centers_particules = new Vector2[0];
         return d;
@@ -212,8 +213,21 @@ public static class MainScene
         data.signin_ = new[] { Label("SignedIn", home, "res_sign_out").gameObject };
         data.signout_ = new[] { Label("SignedOut", home, "res_sign_in").gameObject };
 
+        // The help pages' bar runs along the bottom of the screen; its drag start and end reach PagedScrollBar.SetDrag.
         var bar = Add<Scrollbar>(Go("HelpPages", home));
-        Add<PagedScrollBar>(bar.gameObject, p => { p.number = 3; p.s = bar; });
+        var barRect = Rect(bar.gameObject);
+        barRect.anchorMin = Vector2.zero;
+        barRect.anchorMax = new Vector2(1, 0);
+        barRect.sizeDelta = new Vector2(0, 40);
+        barRect.anchoredPosition = new Vector2(0, 150);
+        var paged = Add<PagedScrollBar>(bar.gameObject, p => { p.number = 3; p.s = bar; });
+        var trigger = Add<EventTrigger>(bar.gameObject);
+        foreach (var (id, drag) in new[] { (EventTriggerType.BeginDrag, true), (EventTriggerType.EndDrag, false) })
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddPersistentCall(paged, "SetDrag", drag);
+            trigger.triggers.Add(entry);
+        }
         return play;
     }
 
@@ -260,6 +274,8 @@ public static class MainScene
         // The wheel's tile is a prefab: kept under an inactive root, out of the screens.
         var prefabs = Go("Prefabs", (Transform)null);
         packs.packPrefab = PackTile("PackPrefab", prefabs, page);
+        // The dotted links read a tile's offsetMin as its place from the wheel's lower left corner.
+        Rect(packs.packPrefab.gameObject).anchorMin = Rect(packs.packPrefab.gameObject).anchorMax = Vector2.zero;
         prefabs.SetActive(false);
         return page;
     }
@@ -292,13 +308,14 @@ public static class MainScene
         d.imgNext = Image("ImgNext", go);
         d.btnPrev = Button("Prev", go, d, "OnPrev", "<").gameObject;
         d.btnNext = Button("Next", go, d, "OnNext", ">").gameObject;
-        Band(d, go, cam);
+        var band = Band(d, go, cam);
 
         var scroll = Scroll(go);
         d.scroll = scroll;
         d.container = scroll.content;
         d.bg = d.bgs = bgs;
-        d.packs = new List<pack> { PackTile("Pack", scroll.content.gameObject, d) };
+        // The page holds the first two packs; Difficulty clones them for the others.
+        d.packs = new List<pack> { PackTile("Pack", scroll.content.gameObject, d, band), PackTile("Pack2", scroll.content.gameObject, d, band) };
 
         var mix = Go("Mix", go);
         d.mixMeButton = mix;
@@ -314,12 +331,13 @@ public static class MainScene
         return d;
     }
 
-    static pack PackTile(string name, GameObject parent, Difficulty page)
+    static pack PackTile(string name, GameObject parent, Difficulty page, Material band = null)
     {
         var go = Go(name, parent);
         Size(go, 400, 200);
         var p = Add<pack>(go);
         p.imgBG = Add<Image>(go);
+        p.imgBG.material = band;
         p.button = Add<AdvancedButton>(go);
         p.title = Text("Title", go, "");
         p.priceTxt = Text("Price", go, "");
@@ -329,8 +347,8 @@ public static class MainScene
         return p;
     }
 
-    // ControlScroll's band: the list shows between its top and bottom titles.
-    static void Band(ControlScroll c, GameObject go, Camera cam)
+    // ControlScroll's band: the list shows between its top and bottom titles, through the material of its items' images.
+    static Material Band(ControlScroll c, GameObject go, Camera cam)
     {
         var top = Rect(Go("Top", go));
         top.anchorMin = new Vector2(0, 1);
@@ -346,6 +364,7 @@ public static class MainScene
         c.BottomTitle = bottom;
         c.cam = cam;
         c.materiaux = new[] { new Material { name = "band" } };
+        return c.materiaux[0];
     }
 
     static ScrollRect Scroll(GameObject parent)
@@ -369,24 +388,25 @@ public static class MainScene
         l.titleBG2 = Image("TitleBG2", panel);
         l.title = Add<CustomText>(Go("Title", panel));
         l.difficultyImage = new List<Image> { Image("DifficultyIcon", panel) };
-        Band(l, panel, cam);
+        var band = Band(l, panel, cam);
         var scroll = Scroll(panel);
         l.scroll = scroll;
         l.container = scroll.content;
         l.bg = bgs;
         l.nbr = 100;
         l.height = 150;
-        l.prefabLevel1 = LevelButton("Level1", scroll.content.gameObject, "level_a");
-        l.prefabLevel2 = LevelButton("Level2", scroll.content.gameObject, "level_b");
+        l.prefabLevel1 = LevelButton("Level1", scroll.content.gameObject, "level_a", band);
+        l.prefabLevel2 = LevelButton("Level2", scroll.content.gameObject, "level_b", band);
         Label("Text", Button("Back", panel, data, "LevelSelector2PackSelector", null).gameObject, "res_back");
     }
 
-    static Level LevelButton(string name, GameObject parent, string sprites)
+    static Level LevelButton(string name, GameObject parent, string sprites, Material band)
     {
         var go = Go(name, parent);
         Size(go, 200, 140);
         var l = Add<Level>(go);
         l.bg = Add<Image>(go);
+        l.bg.material = band;
         Add<Button>(go).onClick.AddPersistentCall(l, "Run");
         l.txt = Text("Text", go, "");
         l.Todo = Sprites(sprites + "_todo", 5);
@@ -573,6 +593,11 @@ public static class MainScene
             scale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(2, 0.2f)),
             gravity = new Vector2(0, -0.3f),
             gscale = 1 } };
+        e.ExplosionGravity = new Vector2(0, -0.3f);
+        e.Explosionalpha = new AnimationCurve(new Keyframe(0, 1), new Keyframe(2, 0));
+        e.Explosionscale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(2, 0.2f));
+        e.ExplosionRandomRotationSpeed = 3;
+        e.ExplosionRandomRotationSpeed2 = 1;
         data.particules = e;
         data.centers_particules = new[] { new Vector2(0.25f, 0.7f), new Vector2(0.75f, 0.7f), new Vector2(0.5f, 0.5f) };
     }

@@ -156,14 +156,15 @@ public static class Commands
         EngineHost.Frame();
     }
 
-    // Two touches either side of the screen centre moving apart by d (together) over some frames.
+    // Two touches either side of the screen centre moving apart by d (together) over some frames, starting far
+    // enough apart that they never cross.
     static void Pinch(float d)
     {
         var c = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
-        float step = d / 2 / MoveFrames;
+        float step = d / 2 / MoveFrames, start = 100 + Mathf.Max(0, -d / 2);
         for (int i = 1; i <= MoveFrames; i++)
         {
-            float off = 100 + step * i;
+            float off = start + step * i;
             var t0 = new Touch(c - new Vector2(off, 0), new Vector2(-step, 0));
             var t1 = new Touch(c + new Vector2(off, 0), new Vector2(step, 0));
             Input.SetTouches(t0, t1);
@@ -239,7 +240,7 @@ public static class Commands
         {
             var roots = new List<GameObject>(EngineHost.Roots);
             foreach (var go in roots)
-                if (!go.name.StartsWith("["))
+                if (!go.name.StartsWith("[") && go.activeSelf)
                     Print(sb, go, NameIn(go, roots), 0);
         }
         else
@@ -267,7 +268,7 @@ public static class Commands
 
     static void Print(StringBuilder sb, GameObject go, string name, int depth)
     {
-        if (!go.activeSelf)
+        if (!go.activeSelf && depth > 0)
             return;
         sb.Append(' ', depth * 2).Append(name);
         foreach (var c in go.GetComponents<Component>())
@@ -295,6 +296,9 @@ public static class Commands
         var sel = c as Selectable;
         if (sel != null)
             sb.Append(sel.interactable ? " [button]" : " [button off]");
+        var bar = c as Scrollbar;
+        if (bar != null)
+            sb.Append(" value=").Append(bar.value.ToString("0.##", CultureInfo.InvariantCulture));
         var g = c as Graphic;
         if (g != null && g.color.a < 1f)
             sb.Append(" alpha=").Append(g.color.a.ToString("0.##", CultureInfo.InvariantCulture));

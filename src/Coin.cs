@@ -13,7 +13,7 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
     UnityEngine.UI.Text cointTxt {
         get {
             if(!cointTxt_)
-                cointTxt_ = GetComponentInChildren<UnityEngine.UI.Text>();
+                cointTxt_ = GetComponentInChildren<UnityEngine.UI.Text>(true);
             return cointTxt_;
         }
     }

@@ -110,7 +110,7 @@ using UnityEngine.UI;
 
         public Color getRGBColor() {
             var C = _s * (1 - Mathf.Abs(2 * _l - 1));
-            var hp = _h / 60.0f;
+            var hp = _h % 360 / 60.0f;
             var X = C * (1 - Mathf.Abs(hp % 2 - 1));
 
             float rp = 0;

@@ -712,6 +712,7 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 				cells [x, y].Reset ();
 			}
 		}
+		stats = new Stats (expectedTime);
 		cellContentChanged (false);
 	}
 
@@ -735,12 +736,12 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 					}).ConvertAll<int> (int.Parse);
 				});
 				Debug.Log (resume.Count + "x" + resume [0].Count + " -- " + sx + "x" + sy);
+				stats.time = li [3] / 100f;
 				for (int x=0; x < sx; x++) {
 					for (int y=0; y < sy; y++) {
 						cells [x, y].value = resume [x] [y];
 					}
 				}
-				stats.time = li [3] / 100f;
 			}
 		}
 
@@ -1158,11 +1159,13 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 		}
 
 		/// <summary>
-		/// Pausing freezes time. UnPause moves the start forward by the paused duration.
+		/// Pausing freezes time; a pause already running keeps its start. UnPause moves the start
+		/// forward by the paused duration.
 		/// </summary>
 		public void Pause ()
 		{
-			timeStartPaused = Time.time;
+			if (timeStartPaused == -1)
+				timeStartPaused = Time.time;
 		}
 
 		public void UnPause ()

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Adds vertices for the points of every collider path, taken as 0 to 1 coordinates within the
-/// drawing rect.
+/// drawing rect, and joins each path into triangles from its first point.
 /// </summary>
 public class silhouette2D : MaskableGraphic
 {
@@ -43,6 +43,8 @@ public class silhouette2D : MaskableGraphic
 
             foreach (Vector2 pt in pts)
                 toFill.AddVert(appuv(drawingDimensions, pt), color, Vector2.zero);
+            for (int j = 2; j < pts.Length; j++)
+                toFill.AddTriangle(n, n + j - 1, n + j);
             n += pts.Length;
         }
     }

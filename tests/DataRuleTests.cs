@@ -26,11 +26,11 @@ public class DataRuleTests : GameTest
         Start.Scene("2");
         var d = Data.I;
         Assert.Equal(7, d.indexLevel(0, 0, 7));
-        Assert.Equal(342, d.indexLevel(3, 0, 42));
-        Assert.Equal(350, d.indexLevel(4, 1, 2)); // ((1*11 + 2*7) * 10 + 0) * 331 % 400
+        Assert.Equal(742, d.indexLevel(3, 0, 42)); // after 3 + 2 + 2 packs
+        Assert.Equal(850, d.indexLevel(4, 1, 2)); // ((1*11 + 2*7) * 10 + 0) * 331 % 900
         d.numberMix.val = 1;
         d.seedMix.val = 103;
-        Assert.Equal(134, d.indexLevel(4, 1, 2)); // (250 + 1) * 434 % 400
+        Assert.Equal(34, d.indexLevel(4, 1, 2)); // (250 + 1) * 434 % 900
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,7 +18,7 @@ public class EffectTests : GameTest
         Start.Scene("2");
         string home = Screen(Home.TrimEnd('/'));
         Assert.Contains("Roulette mesh=308v132t", home);
-        Assert.Contains("Logo mesh=8v0t", home);
+        Assert.Contains("Logo mesh=8v6t", home);
         Assert.Matches(@"Waves mesh=(48|52|56|60|64|68|72)v\d+t", home);
         var wave = Find<vaguelette>(Home + "Waves").vagues[0].pts;
         float x = wave[0].x;
@@ -32,11 +33,20 @@ public class EffectTests : GameTest
         var heights = Enumerable.Range(0, 12).Select(_ => { Run("wait 0.1"); return Rect(Home + "Play/Arrow").anchoredPosition.y; }).ToList();
         Assert.Contains(0f, heights);
         Assert.InRange(heights.Max(), 60f, 80f);
-        var pages = Find<Scrollbar>(Home + "HelpPages");
-        // The stand-in Scrollbar takes no drag: the value a drag would leave between two pages.
-        pages.value = 0.4f;
+        // The bar spans the screen's width: the pointer goes to 0.4 of it.
+        var pointer = SceneKit.Go("Pointer", Commands.Find(Home + "Play"));
+        pointer.GetComponent<RectTransform>().anchoredPosition = new Vector2(-108, 0);
+        Run("drag " + Home + "HelpPages " + Home + "Play/Pointer");
+        Assert.Matches(@"HelpPages \[button\] value=0\.4\d?\n", Screen(Home + "HelpPages"));
+        // A finger that holds the bar again keeps it there until it lets go.
+        var trigger = Find<EventTrigger>(Home + "HelpPages");
+        trigger.OnBeginDrag(new PointerEventData());
+        string held = Screen(Home + "HelpPages");
         Run("wait 0.3");
-        Assert.Equal(0.5f, pages.value);
+        Assert.Equal(held, Screen(Home + "HelpPages"));
+        trigger.OnEndDrag(new PointerEventData());
+        Run("wait 0.3");
+        Assert.Equal("Canvas/Menus/Home/HelpPages [button] value=0.5\n", Screen(Home + "HelpPages"));
     }
 
     [Fact]
@@ -53,6 +63,9 @@ public class EffectTests : GameTest
         Assert.Equal(Vector3.zero, Rect(Levels + "Level1").localScale);
         Assert.Equal(Vector3.one, Rect(Levels + "Level2(Clone)[4]").localScale);
         Assert.True(Find<RawImage>("Canvas/Background").uvRect.y > 0.3f);
+        // The band reaches the list items through their images' material.
+        Assert.Same(Find<LevelList>("Canvas/Menus/LevelSelector").materiaux[0], Find<Image>(Levels + "Level2(Clone)[4]").material);
+        Assert.Same(Find<Difficulty>(Packs + "Difficultys/Difficulty").materiaux[0], Find<Image>(Packs + "Difficultys/Difficulty/Scroll/Container/Pack").material);
     }
 
     [Fact]
@@ -73,6 +86,13 @@ public class EffectTests : GameTest
         Start.Scene("2");
         Run("click " + Home + "Play");
         Assert.Contains("Dots mesh=24v12t", Screen(Packs + "PacksWheel"));
+        // A link ends at the tile's offsetMin from the lower left corner of the wheel: by the tile.
+        var area = Rect(Packs + "PacksWheel/Dots").rect;
+        for (int i = 0; i < 3; i++)
+        {
+            var tile = Rect(Packs + "PacksWheel/PackPrefab(Clone)[" + i + "]");
+            Assert.InRange((new Vector2(area.x, area.y) + tile.offsetMin - (Vector2)tile.localPosition).magnitude, 0f, 250f);
+        }
         var first = Rect(Packs + "PacksWheel/PackPrefab(Clone)[0]");
         Assert.Equal(0.75f, first.localScale.x);
         Run("drag " + Packs + "PacksWheel " + Packs + "Difficultys/Difficulty/Bottom");
@@ -92,6 +112,20 @@ public class EffectTests : GameTest
         string mix = Packs + "Difficultys/Difficulty(Clone)[3]/Mix/";
         Assert.Equal(Rect(mix + "Price").offsetMax.x, Rect(mix + "Coin").offsetMin.x);
         Assert.Equal(new Vector2(60, 60), Rect(mix + "Coin").rect.size);
+    }
+
+    [Fact]
+    public void AnImageExplodesIntoShardsThatFade()
+    {
+        Start.Scene("2");
+        Data.I.goodjob.SetActive(true);
+        var particles = Find<Particule>("Canvas/Menus/GoodJob/Particles");
+        Data.I.particules.Explosion(Find<Image>("Canvas/Menus/GoodJob/Next/Arrow"));
+        Run("wait 1");
+        Assert.Equal(32, particles.count);
+        Assert.Contains("mesh=96v32t", Screen("Canvas/Menus/GoodJob/Particles"));
+        Run("wait 1.5");
+        Assert.Equal(0, particles.count);
     }
 
     [Fact]

@@ -27,6 +27,7 @@ public class MenuTests : GameTest
         Run("click Canvas/Menus/PackSelector/Back");
         Assert.True(Shown(Home));
         Assert.False(Shown("Canvas/Menus/PackSelector"));
+        Assert.StartsWith("(inactive) Canvas/Quit\n", Screen("Canvas/Quit"));
         Run("click " + Home + "/Quit");
         Assert.Contains("Do you really want to quit?", Screen("Canvas/Quit"));
         Assert.False(Shown(Home));
@@ -82,6 +83,25 @@ public class MenuTests : GameTest
         Run("click " + expert);
         Assert.Contains("Title \"Expert - 1\"", Screen("Canvas/Menus/LevelSelector"));
         Assert.Equal(3, Data.I.currentDifficulty.val);
+    }
+
+    [Fact]
+    public void TheWheelAndTheEasyPageShowEasysThreePacksAndTheOtherPagesTheirTwo()
+    {
+        OpenPackSelector();
+        Assert.Equal(3, Screen(Pages + "Difficulty/Scroll/Container").Split("Title").Length - 1);
+        Assert.Equal(2, Screen(Pages + "Difficulty(Clone)[0]/Scroll/Container").Split("Title").Length - 1);
+        string third = "Canvas/Menus/PackSelector/PacksWheel/PackPrefab(Clone)[2]";
+        Data.I.Money.val = 60;
+        Assert.Contains("Price \"50\"", Screen(third));
+        Run("click " + third);
+        Run("click " + third);
+        Assert.Equal(10, Data.I.Money.val);
+        Assert.Contains("Title \"Easy - 3\"", Screen("Canvas/Menus/LevelSelector"));
+        Run("click " + Levels + "Level1");
+        // Level 1 of Easy's third pack, with Easy's coins.
+        Assert.Equal(200, Data.I.indexLevel(0, Data.I.currentPack[0], 0));
+        Assert.Matches(@"^Canvas/InGame/Coins\n(  coin[125]\n    coin[125] .*\n      Text .*\n)+$", Screen("Canvas/InGame/Coins"));
     }
 
     [Fact]

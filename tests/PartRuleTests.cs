@@ -108,6 +108,7 @@ public class PartRuleTests : GameTest
         Assert.Equal(new Color(1, 0, 0.5f).ToString(), new ColorHsl(330, 1, 0.5f).getRGBColor().ToString());
         Assert.Equal(new Color(0, 0.5f, 0).ToString(), new ColorHsl(120, 1, 0.25f).getRGBColor().ToString());
         Assert.Equal(new Color(1, 0.5f, 0.5f).ToString(), new ColorHsl(0, 1, 0.75f).getRGBColor().ToString());
+        Assert.Equal(new Color(1, 0, 0).ToString(), new ColorHsl(360, 1, 0.5f).getRGBColor().ToString());
     }
 
     [Fact]

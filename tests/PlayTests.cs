@@ -79,8 +79,11 @@ public class PlayTests : GameTest
         Run("click " + Pause + "/Levels");
         Assert.True(Shown("Canvas/Menus/LevelSelector"));
         Assert.False(Shown("Canvas/InGame"));
-        Run("click " + Levels + "Level1");
-        Assert.Contains("coin5(Clone)", Screen(Cell(14)));
+        // The saved coins come back on a hidden game screen, and placing them keeps the saved time.
+        Assert.Equal("clicked " + Levels + "Level1\n", Run("click " + Levels + "Level1"));
+        Assert.True(Shown("Canvas/InGame"));
+        Assert.Contains("coin5(Clone) sprite=coin_2\n    Text \"5\"", Screen(Cell(14)));
+        Assert.Equal(1, Placed());
         Assert.Equal("02:26", Time);
         OpenLevel1();
         Assert.Contains("coin5(Clone)", Screen(Cell(14)));
@@ -98,6 +101,9 @@ public class PlayTests : GameTest
         Assert.True(Shown(Pause));
         Run("wait 3");
         Assert.Equal("02:27", Time);
+        // An application pause while paused keeps the pause's start.
+        Run("pause");
+        Run("wait 2");
         Run("click " + Pause + "/Resume");
         Run("wait 1");
         Assert.False(Shown(Pause));
@@ -107,6 +113,11 @@ public class PlayTests : GameTest
         Run("wait 2");
         Run("click " + Pause + "/Resume");
         Assert.Equal("02:26", Time);
+        // Once the game screen is left, an application pause no longer reaches it.
+        Run("click Canvas/InGame/PauseButton");
+        Run("click " + Pause + "/Levels");
+        Run("pause");
+        Assert.False(Commands.Find(Pause).activeSelf);
     }
 
     [Fact]
@@ -175,9 +186,11 @@ public class PlayTests : GameTest
         Assert.Equal(new Color(1f, 0.84f, 0f, 1), Find<Text>(Levels + "Level1/Text").color);
         Run("click " + Levels + "Level1");
         Finish();
+        Game.stats.hintUsed = 5;
         Run("click " + GoodJob + "Retry");
         Assert.True(Game.enabled);
         Assert.Equal(0, Placed());
+        Assert.Equal((0, "02:29"), (Game.stats.hintUsed, Time));
         Finish();
         Assert.Equal(23, Data.I.Money.val);
         Assert.Equal(1, Data.I.CountLevelDone[0, 0]);
@@ -206,7 +219,7 @@ public class PlayTests : GameTest
         Run("drag " + Cell(20) + " Canvas/Menus/PackSelector/PacksWheel/PackPrefab(Clone)[1]");
         Assert.True(movable.offsetMin.x > x);
         Assert.True(paralax.offsetMin.x > px);
-        Run("pinch -200");
+        Run("pinch -3000");
         Assert.Equal(180f, Game.sizeCell);
     }
 }

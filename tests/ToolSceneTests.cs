@@ -50,10 +50,10 @@ public class ToolSceneTests : GameTest
         try
         {
             Start.Scene("capture");
-            Run("wait 41");
+            Run("wait 91");
             var shots = Directory.GetFiles(Path.Combine(dir, "screenslevel")).Select(Path.GetFileName).ToList();
             Assert.Equal(Data.I.countLevels, shots.Count);
-            Assert.Contains("level_0399.png", shots);
+            Assert.Contains("level_0899.png", shots);
             string first = File.ReadAllText(Path.Combine(dir, "screenslevel", "level_0000.png"));
             Assert.Contains("sum x \"5\"", first);
         }

@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.EventSystems): the pointer handler interfaces, PointerEventData, UIBehaviour,
-// and EventSystem's static dispatch that the host calls in place of touches and raycasts (click, drag and drop).
+// EventTrigger (begin and end drag entries), and EventSystem's static dispatch that the host calls in place of touches
+// and raycasts (click, drag and drop).
+using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
@@ -11,7 +14,9 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class PointerEventData
+    public class BaseEventData { }
+
+    public class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
@@ -23,6 +28,33 @@ namespace UnityEngine.EventSystems
         protected virtual void Start() { }
 
         public virtual bool IsActive() => isActiveAndEnabled;
+    }
+
+    public enum EventTriggerType { BeginDrag, EndDrag }
+
+    /// <summary>Runs the scene's entries for the events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        public void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry e in triggers)
+                if (e.eventID == id) e.callback.Invoke(eventData);
+        }
     }
 
     /// <summary>
@@ -74,6 +106,7 @@ namespace UnityEngine.EventSystems
         {
             data = new PointerEventData { delta = delta };
             if (source == null || !source.activeInHierarchy) return null;
+            data.position = (Vector2)source.transform.position + delta; // where the pointer is once it has moved
             GameObject dragged = GetEventHandler<IDragHandler>(source);
             if (dragged == null) return null; // as in Unity: nothing to drag, no drag events and no drop
             data.pointerDrag = dragged;

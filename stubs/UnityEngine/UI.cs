@@ -212,11 +212,20 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    /// <summary>A horizontal bar whose handle has no size: a drag sets the value to the pointer's place along the bar.</summary>
+    public class Scrollbar : Selectable, IDragHandler
     {
         [SerializeField] float m_Value;
 
         public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            var r = (RectTransform)transform;
+            Vector3 p = r.InverseTransformPoint(eventData.position);
+            if (r.rect.width > 0) value = (p.x - r.rect.xMin) / r.rect.width;
+        }
     }
 
     /// <summary>
