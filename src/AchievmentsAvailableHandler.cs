@@ -13,6 +13,10 @@ public class AchievmentsAvailableHandler : MonoBehaviour {
         up();
     }
 
+    void OnDestroy() {
+        PastilleAchievments.UpdateMe -= up;
+    }
+
     void Update() {
         up();
     }

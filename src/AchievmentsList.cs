@@ -73,10 +73,10 @@ public class AchievmentsList : MonoBehaviour {
     static AchievmentsList I_;
 
     public void ClaimAll() {
-        foreach(var x in ldr) {
+        foreach(var x in ldr.ToArray()) {
             // Claiming advances the tier or replaces the quest, and that updates pastille through
-            // foo. The loop therefore repeats until nothing stays claimable.
-            while(x.pastille) {
+            // foo. The loop therefore repeats until nothing stays claimable or the row is removed.
+            while(x.pastille && ldr.Contains(x)) {
                 if(x.quest) {
                     // Quest rows come after the items.Length achievement rows, so subtracting
                     // items.Length gives the quest slot.
@@ -135,6 +135,8 @@ public class AchievmentsList : MonoBehaviour {
     public Sprite bg;
 
     void OnEnable() {
+        // The rows and their listeners are made once; the listeners keep them up to date.
+        if(ldr != null) return;
         var quests_index = achievment_quest_indexes.ConvertAll(x => x.f);
         var quests_start = achievment_quest_start.ConvertAll(x => x.f);
         var quests_goal_level = achievment_quest_goal.ConvertAll(x => x.f);

@@ -13,6 +13,12 @@ public class CustomText : Text {
         TextManager.OnLanguageChanged += fixLng;
     }
 
+    protected override void OnDestroy()
+    {
+        TextManager.OnLanguageChanged -= fixLng;
+        base.OnDestroy();
+    }
+
     void fixLng()
     {
         SystemLanguage lng = TextManager.translate.systemLanguage;

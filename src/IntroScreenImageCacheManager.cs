@@ -74,8 +74,8 @@ public class IntroScreenImageCacheManager : MonoBehaviour
             string fname = IntroScreenImageCacheManager.getFilename(url);
             if (fname == string.Empty)
                 b = new byte[0];
-            FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/"+fname);
-            b = IntroScreenImageCacheManager.ReadFully(fs);
+            using (FileStream fs = File.OpenRead(Application.persistentDataPath + "/imgcache/"+fname))
+                b = IntroScreenImageCacheManager.ReadFully(fs);
             // The notify callback is sent only on a cache hit, not after a download.
             if (targetNotify != null)
                 targetNotify.SendMessage(callbackFunction, SendMessageOptions.DontRequireReceiver);

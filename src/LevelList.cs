@@ -10,13 +10,12 @@ public class LevelList : LstItemsScaleHide {
 	public Text title;
 
 	/// <summary>
-	/// Level index divided by 100 gives the scroll fraction, which matches the default count of 100
-	/// items.
+	/// Level index divided by the number of items gives the scroll fraction.
 	/// </summary>
 	public override float currentPercent() {
 		int d = Data.I.currentDifficulty.val;
 		int pack = Data.I.currentPack[d];
-		return Data.I.currentLevel[d, pack] / 100f;
+		return Data.I.currentLevel[d, pack] / (float)nbr;
 	}
 	void SetDifficulty(int d) {
 		SetTitle(d, Data.I.currentPack[d]);

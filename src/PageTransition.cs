@@ -23,8 +23,8 @@ public class PageTransition : MaskableGraphic
 	public Color color_shadow;
 
 	/// <summary>
-	/// Allocated at screen size on first use and never resized. It returns null in the editor when
-	/// not playing.
+	/// Allocated at screen size on first use and never resized; released when the graphic is
+	/// destroyed. It returns null in the editor when not playing.
 	/// </summary>
 	RenderTexture rt {
 		get {
@@ -48,6 +48,11 @@ public class PageTransition : MaskableGraphic
 			SetAllDirty();
 			animStartTime = Time.time;
 		}
+	}
+
+	protected override void OnDestroy() {
+		if (rt_) rt_.Release();
+		base.OnDestroy();
 	}
 
 	public void StartAnimate() {

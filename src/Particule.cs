@@ -122,7 +122,7 @@ public class Particule : MaskableGraphic {
 		/// </summary>
 		public bool dead {
 			get {
-				return alpha.length < lifetime || scale.length < lifetime || scalef <= float.Epsilon || (pt1.ColorRendered(this).a <= float.Epsilon && pt2.ColorRendered(this).a <= float.Epsilon && pt3.ColorRendered(this).a <= float.Epsilon);
+				return alpha[alpha.length - 1].time < lifetime || scale[scale.length - 1].time < lifetime || scalef <= float.Epsilon || (pt1.ColorRendered(this).a <= float.Epsilon && pt2.ColorRendered(this).a <= float.Epsilon && pt3.ColorRendered(this).a <= float.Epsilon);
 			}
 		}
 

@@ -22,6 +22,7 @@ public class pack : MonoBehaviour, Hidable
     /// </summary>
     int price { get { return Data.I.prices(indice); } }
     bool tobuy;
+    bool listening;
 
     public RefAudioClip buySound;
     public RefAudioClip clickSound;
@@ -69,10 +70,13 @@ public class pack : MonoBehaviour, Hidable
         originalScale = transform.localScale;
         tobuy = Data.I.packToBuy(difficulty.index, indice);
         LoadData2();
+        // The listeners are attached on the first call only; later calls just refresh.
+        if (listening)
+            return;
+        listening = true;
         if (tobuy)
         {
-            // Listeners are only attached while the pack still has to be bought; each call adds
-            // another set and none are ever removed.
+            // Listeners are only attached while the pack still has to be bought.
             Data.I.Money.onchange += m =>
             {
                 LoadData2();

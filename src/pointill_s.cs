@@ -14,6 +14,14 @@ public class pointillés : MaskableGraphic
     public List<RectTransform> to;
     public Sprite s;
 
+    override public Texture mainTexture
+    {
+        get
+        {
+            return s == null ? base.mainTexture : s.texture;
+        }
+    }
+
     /// <summary>
     /// Turns the offsetMin corner into a fraction of this graphic's size.
     /// </summary>
@@ -102,12 +110,12 @@ public class pointillés : MaskableGraphic
     private Vector4 GetDrawingDimensions() //copied from graphic
     {
         Vector4 vector4 = (Object)this.s == (Object)null ? Vector4.zero : DataUtility.GetPadding(this.s);
-        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.zero : new Vector2(this.s.rect.width, this.s.rect.height);
+        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.one : new Vector2(this.s.rect.width, this.s.rect.height);
         Rect pixelAdjustedRect = this.GetPixelAdjustedRect();
         int num1 = Mathf.RoundToInt(vector2.x);
         int num2 = Mathf.RoundToInt(vector2.y);
-        // The sprite padding becomes fractions of the sprite size; with no sprite, num1 and num2
-        // are zero.
+        // The sprite padding becomes fractions of the sprite size; with no sprite, the whole rect is
+        // used.
         Vector4 vector41 = new Vector4(vector4.x / (float)num1, vector4.y / (float)num2, ((float)num1 - vector4.z) / (float)num1, ((float)num2 - vector4.w) / (float)num2);
         vector41 = new Vector4(pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.x, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.y, pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.z, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.w);
         return vector41;

@@ -57,7 +57,7 @@ public class silhouette2D : MaskableGraphic
     private Vector4 GetDrawingDimensions() //copied from graphic
     {
         Vector4 vector4 = (Object)this.s == (Object)null ? Vector4.zero : DataUtility.GetPadding(this.s);
-        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.zero : new Vector2(this.s.rect.width, this.s.rect.height);
+        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.one : new Vector2(this.s.rect.width, this.s.rect.height);
         Rect pixelAdjustedRect = this.GetPixelAdjustedRect();
         int num1 = Mathf.RoundToInt(vector2.x);
         int num2 = Mathf.RoundToInt(vector2.y);

@@ -67,7 +67,7 @@ public class vaguelette : MaskableGraphic
             {
                 // Both points in a column move together; the cosine phase depends on the column,
                 // so the strip sways while it drifts.
-                Vector2 dec = new Vector2(Mathf.Cos(Time.time * 10 + i * 100) / 2, 0) * Time.fixedDeltaTime * 0.04f;
+                Vector2 dec = new Vector2((Mathf.Cos(Time.time * 10 + i * 100) + 1) / 2, 0) * Time.fixedDeltaTime * 0.04f;
                 v.pts[i] += dec;
                 v.pts[i + 1] += dec;
             }
@@ -135,7 +135,7 @@ public class vaguelette : MaskableGraphic
     private Vector4 GetDrawingDimensions() //copied from graphic
     {
         Vector4 vector4 = (Object)this.s == (Object)null ? Vector4.zero : DataUtility.GetPadding(this.s);
-        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.zero : new Vector2(this.s.rect.width, this.s.rect.height);
+        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.one : new Vector2(this.s.rect.width, this.s.rect.height);
         Rect pixelAdjustedRect = this.GetPixelAdjustedRect();
         int num1 = Mathf.RoundToInt(vector2.x);
         int num2 = Mathf.RoundToInt(vector2.y);

@@ -39,6 +39,8 @@ public class AchievementTests : GameTest
         Assert.False(Shown(Items + "Item/Claim"));
         Assert.False(Shown("Canvas/Achievements/Panel/ClaimAll"));
         Assert.False(Shown("Canvas/Menus/Home/Achievements/Pastille"));
+        Run("load 2");
+        Assert.False(CallsDestroyed(typeof(PastilleAchievments), "UpdateMe"));
     }
 
     [Fact]
@@ -69,5 +71,22 @@ public class AchievementTests : GameTest
         Assert.Contains("\"0/60\"", Screen(quest));
         Assert.Equal(1, Data.I.achievment_quest_index.val);
         Assert.Equal(300, Data.I.achievment_quest_start.val);
+    }
+
+    [Fact]
+    public void ClaimAllRemovesAQuestWithNoReplacementAndTheRowsAreMadeOnce()
+    {
+        Saved(("achievment_Rang", "3,0,0,0,0"), ("achi_count_total_games", 20),
+            ("achievment_quest_index", 0), ("achievment_quest_start", 10), ("achievment_quest_goal", 1));
+        Start.Scene("2");
+        Run("click Canvas/Menus/Home/Achievements");
+        Assert.Equal("clicked Canvas/Achievements/Panel/ClaimAll\n", Run("click Canvas/Achievements/Panel/ClaimAll"));
+        Assert.Equal(20 + 25, Data.I.Money.val);
+        Assert.Equal(5, Commands.Find(Items + "Item").transform.parent.childCount);
+        Assert.False(Shown("Canvas/Achievements/Panel/ClaimAll"));
+        var list = Commands.Find("Canvas/Achievements");
+        list.SetActive(false);
+        list.SetActive(true);
+        Assert.Equal(5, Commands.Find(Items + "Item").transform.parent.childCount);
     }
 }

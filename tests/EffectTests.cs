@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -24,6 +26,32 @@ public class EffectTests : GameTest
         float x = wave[0].x;
         Run("wait 0.5");
         Assert.NotEqual(x, wave[0].x);
+        // The strips drift right and the last one wraps round to the left.
+        var waves = Find<vaguelette>(Home + "Waves").vagues;
+        Run("wait 10");
+        Assert.InRange(waves[0].pts[0].x, 0.15f, 0.3f);
+        Assert.True(waves[5].pts[0].x < 0.5f);
+    }
+
+    [Fact]
+    public void EffectsWithoutASpriteDrawOverTheirRectAndTheDotsUseTheirSprite()
+    {
+        Start.Scene("2");
+        var dots = Find<pointillés>(Packs + "PacksWheel/Dots");
+        Assert.Equal("dot", dots.mainTexture.name);
+        dots.from.Add(Rect(Home + "Play"));
+        dots.to.Add(Rect(Home + "Logo"));
+        var wave = Find<vaguelette>(Home + "Waves");
+        var logo = Find<silhouette2D>(Home + "Logo");
+        wave.s = logo.s = dots.s = null;
+        foreach (Graphic g in new Graphic[] { wave, logo, dots })
+        {
+            var mesh = new VertexHelper();
+            g.GetType().GetMethod("OnPopulateMesh", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g, new object[] { mesh });
+            var points = (List<Vector3>)typeof(VertexHelper).GetField("positions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mesh);
+            Assert.NotEmpty(points);
+            Assert.All(points, p => Assert.False(float.IsNaN(p.x) || float.IsNaN(p.y), g.name));
+        }
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +25,11 @@ public abstract class GameTest : IDisposable
     protected static string Screen(string path = null) => Commands.Run(path == null ? "screen" : "screen " + path);
 
     protected static T Find<T>(string path) where T : Component => Commands.Find(path).GetComponent<T>();
+
+    /// <summary>Whether an event (static when o is null) still calls a destroyed object.</summary>
+    protected static bool CallsDestroyed(Type type, string name, object o = null) =>
+        ((Delegate)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(o))
+            ?.GetInvocationList().Any(h => h.Target is UnityEngine.Object t && t == null) ?? false;
 
     public void Dispose()
     {

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -104,13 +105,18 @@ public class MenuTests : GameTest
         Assert.Matches(@"^Canvas/InGame/Coins\n(  coin[125]\n    coin[125] .*\n      Text .*\n)+$", Screen("Canvas/InGame/Coins"));
     }
 
+    static int Listeners() => ((System.Delegate)typeof(PlayerPreferenceArray2DIntPackaged)
+        .GetField("onchange", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Data.I.CountLevelDone)).GetInvocationList().Length;
+
     [Fact]
     public void BuyingAMixUnlocksItsPackAndRaisesTheNextPrice()
     {
         OpenPackSelector();
         string page = Pages + "Difficulty(Clone)[3]/";
         Assert.Contains("Price \"10\"", Screen(page + "Mix"));
+        var listeners = Listeners();
         Run("click " + page + "Mix/MixButton");
+        Assert.Equal(listeners, Listeners());
         Assert.Equal(10, Data.I.Money.val);
         Assert.Contains("Title \"Mix - 1\"", Screen(page));
         Assert.Contains("Price \"30\"", Screen(page + "Mix"));

@@ -128,6 +128,12 @@ public class PartRuleTests : GameTest
         Assert.Equal(slots.ToHashSet(), p.particules.Take(20).ToHashSet());
         Assert.Null(p.particules[20]);
         Assert.Single(Screen("Canvas/Menus/GoodJob/Particles").Split('\n'), l => l.Contains("render"));
+        // Particles live as long as their curves: here five seconds.
+        foreach (var part in Data.I.particules.emiters)
+            part.alpha = part.scale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(5, 0.5f));
+        Data.I.particules.Emit(new Vector2(0.5f, 0.5f));
+        Run("wait 4");
+        Assert.Equal(20, p.count);
     }
 
     [Fact]

@@ -116,6 +116,7 @@ public class ServiceTests : GameTest
     {
         var before = TextManager.translate.systemLanguage;
         Start.Scene("2");
+        Run("load 2");
         try
         {
             TextManager.SetLanguage(SystemLanguage.French);
@@ -125,6 +126,7 @@ public class ServiceTests : GameTest
             Assert.Equal("font_standard", Find<Text>("Canvas/Menus/Home/Play/Text").font.name);
             TextManager.SetLanguage(SystemLanguage.Russian);
             Assert.Equal("font_custom", Find<Text>("Canvas/Menus/Home/Play/Text").font.name);
+            Assert.False(CallsDestroyed(typeof(TextManager), "OnLanguageChanged"));
         }
         finally
         {

@@ -74,6 +74,8 @@ namespace UnityEngine
 
         public int length => m_Keys.Length;
 
+        public Keyframe this[int index] => m_Keys[index];
+
         public float Evaluate(float time)
         {
             if (m_Keys.Length == 0) return 0;

@@ -27,6 +27,8 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Start() { }
 
+        protected virtual void OnDestroy() { }
+
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 

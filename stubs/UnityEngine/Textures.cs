@@ -90,6 +90,9 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
+
+        /// <summary>Frees the pixels (nothing is held here); the texture stays usable.</summary>
+        public void Release() { }
     }
 
     public sealed class Sprite : Object
