@@ -109,16 +109,16 @@ public class pointillés : MaskableGraphic
 
     private Vector4 GetDrawingDimensions() //copied from graphic
     {
-        Vector4 vector4 = (Object)this.s == (Object)null ? Vector4.zero : DataUtility.GetPadding(this.s);
-        Vector2 vector2 = (Object)this.s == (Object)null ? Vector2.one : new Vector2(this.s.rect.width, this.s.rect.height);
-        Rect pixelAdjustedRect = this.GetPixelAdjustedRect();
-        int num1 = Mathf.RoundToInt(vector2.x);
-        int num2 = Mathf.RoundToInt(vector2.y);
+        Vector4 padding = s == null ? Vector4.zero : DataUtility.GetPadding(s);
+        Vector2 size = s == null ? Vector2.one : new Vector2(s.rect.width, s.rect.height);
+        Rect r = GetPixelAdjustedRect();
+        int spriteW = Mathf.RoundToInt(size.x);
+        int spriteH = Mathf.RoundToInt(size.y);
         // The sprite padding becomes fractions of the sprite size; with no sprite, the whole rect is
         // used.
-        Vector4 vector41 = new Vector4(vector4.x / (float)num1, vector4.y / (float)num2, ((float)num1 - vector4.z) / (float)num1, ((float)num2 - vector4.w) / (float)num2);
-        vector41 = new Vector4(pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.x, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.y, pixelAdjustedRect.x + pixelAdjustedRect.width * vector41.z, pixelAdjustedRect.y + pixelAdjustedRect.height * vector41.w);
-        return vector41;
+        Vector4 v = new Vector4(padding.x / spriteW, padding.y / spriteH, (spriteW - padding.z) / spriteW, (spriteH - padding.w) / spriteH);
+        v = new Vector4(r.x + r.width * v.x, r.y + r.height * v.y, r.x + r.width * v.z, r.y + r.height * v.w);
+        return v;
     }
 
 }
