@@ -54,7 +54,7 @@ public class Cell : MonoBehaviour, IEventSystemHandler, IPointerClickHandler, ID
 		txt.resizeTextMinSize = 2;
 		txt.resizeTextMaxSize = 80;
 		txt.resizeTextForBestFit = true;
-		Outline o = txt.gameObject.AddComponent<Outline>();
+		txt.gameObject.AddComponent<Outline>();
 		return txt;
 	} 
 
@@ -83,8 +83,7 @@ public class Cell : MonoBehaviour, IEventSystemHandler, IPointerClickHandler, ID
 		rt.anchorMin = Vector2.zero;
 		rt.anchorMax = Vector2.one;
 		gg = go;
-		T o = go.AddComponent<T>();
-		return o;
+		return go.AddComponent<T>();
 	}
 
 	public void init() {

@@ -117,7 +117,7 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
     /// Resets z and a 12-unit inset on every side, so the coin fits back into its parent slot.
     /// </summary>
     public void remargin() {
-        me.GetComponent<RectTransform>().localPosition = new Vector3(me.GetComponent<RectTransform>().localPosition.x,me.GetComponent<RectTransform>().localPosition.y, 0);
+        me.localPosition = new Vector3(me.localPosition.x, me.localPosition.y, 0);
         me.offsetMin = Vector2.one * 12;
         me.offsetMax = -Vector2.one * 12;
         ReFontSize();

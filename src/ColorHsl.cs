@@ -34,7 +34,7 @@ using UnityEngine.UI;
             var max = Mathf.Max(l);
             var min = Mathf.Min(l);
 
-            var delta = (max - min) / 1;
+            var delta = max - min;
 
             _l = (max + min) / 2;
 

@@ -767,7 +767,7 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 				return new List<string> (line.Split (' ')).FindAll ((x) => {
 					return x != string.Empty;
 				}).ConvertAll<bool> ((x) => {
-					return (x == "1") ? true : false;
+					return x == "1";
 				});
 			});
 			removezeros (level, hidden);

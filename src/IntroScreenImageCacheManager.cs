@@ -146,8 +146,7 @@ public class IntroScreenImageCacheManager : MonoBehaviour
         if (Text == null)
             return string.Empty;
         System.Text.StringBuilder STRB = new System.Text.StringBuilder();
-        string TXT = null;
-        TXT = Text.Trim().ToLower();
+        string TXT = Text.Trim().ToLower();
         // Any character outside a to z and 0 to 9 is dropped, after trimming and lowercasing.
         for (int I = 0; I <= TXT.Length - 1; I++)
         {

@@ -17,8 +17,6 @@ public class Packs : MonoBehaviour, IDragHandler, IEndDragHandler {
 	public pack packPrefab;
 	public pointillés pts;
 
-	static Action<int> nu;
-
 	public void OnDrag(PointerEventData eventData) {
 		dy += eventData.delta.y;
 		// Speed is measured in pixels per second from the previous drag event and feeds the free

@@ -74,8 +74,7 @@ public class Particule : MaskableGraphic {
 		}
 
 		public PT copy(Particule P) {
-			// rw is never used; the copy keeps angle and radius unchanged and takes the new owner.
-			var rw = this.P == null ? 1 : this.P.rewidth;
+			// The copy keeps angle and radius unchanged and takes the new owner.
 			return new PT(P, uv, color, angular, rayon);
 		}
 

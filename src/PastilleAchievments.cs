@@ -8,8 +8,6 @@ public class PastilleAchievments : MonoBehaviour
 	{
 		UpdateMe();
 	}
-	static System.Action kn;
-
 	public void Awake()
 	{
 		UpdateMe += Me;

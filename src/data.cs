@@ -296,7 +296,6 @@ public class Data : MonoBehaviour {
         int d = currentDifficulty.val;
         int pack = currentPack[d];
         int level = currentLevel[d,pack];
-        ;
         if(!LevelDone[d,pack,level]) {
             LevelDone[d,pack,level] = true;
             CountLevelDone[d,pack]++;
@@ -305,8 +304,7 @@ public class Data : MonoBehaviour {
             CountLevelDoneDifficulty[d]++;
         }
 
-        int moneyIncr;
-        moneyIncr = MoneyGagnee(d, pack, level);
+        int moneyIncr = MoneyGagnee(d, pack, level);
         goodJobMoneyIncr.text = "+" + moneyIncr;
         StartCoroutine(goodJobAnim(d, pack, level, moneyIncr));
 
