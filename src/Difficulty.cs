@@ -59,7 +59,7 @@ public class Difficulty : LstItemsScaleHide {
     /// difficulty 4 has at least one finished level.
     /// </summary>
     void fixMixButton(int value) {
-        mixButton.interactable = value >= Data.I.mixPrice && (Data.I.numberMix.val == 0 || Data.I.CountLevelDoneDifficulty[4] != 0);
+        mixButton.interactable = value >= Data.I.mixPrice && (Data.I.numberMix.val == 0 || Data.I.CountLevelDoneDifficulty[Data.random_difficulty] != 0);
     }
 
     void setMixTitle() {
@@ -87,7 +87,7 @@ public class Difficulty : LstItemsScaleHide {
 
         // Only page 4 subscribes to money and mix counters. These handlers are never removed, so
         // init must run once per page.
-        if(i == 4) {// Dead Mix
+        if(i == Data.random_difficulty) {// Dead Mix
             Data.I.CountLevelDoneDifficulty.onchange += (_1,_2)=>setMixTitle();
             Data.I.numberMix.onchange += _=>{
                 setMixTitle();

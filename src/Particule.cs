@@ -141,7 +141,7 @@ public class Particule : MaskableGraphic {
 			lifetime = 0;
 		}
 
-		public static Vector2 randomPtprime(float Rayon, float minAngular = 0, float maxAngular = 6.2831855f) {
+		public static Vector2 randomPtprime(float Rayon, float minAngular = 0, float maxAngular = Mathf.PI * 2) {
 			float a = UnityEngine.Random.Range(minAngular, maxAngular);
 			float d = UnityEngine.Random.Range(0f, Rayon);
 			return d * new Vector2(Mathf.Cos(a), Mathf.Sin(a));
