@@ -88,10 +88,10 @@ public class AchievmentsItem : MonoBehaviour {
     public bool exclamation;
 
     public void changedPrefVal(int n) {
-        foo(indice, al.items[indiceItem], n - startthisquest, quest);
+        ShowProgress(indice, al.items[indiceItem], n - startthisquest, quest);
     }
 
-    public void foo(int indice, AchievmentsList.Item item, int number, bool quest) {
+    public void ShowProgress(int indice, AchievmentsList.Item item, int number, bool quest) {
         int index = quest ? goal_level : achievment_Rang.f[indice];
         if (number >= item.values[index]) {
             bg.sprite = al.bg_claim;

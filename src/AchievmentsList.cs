@@ -68,15 +68,15 @@ public class AchievmentsList : MonoBehaviour {
 
     public GameObject prefab;
 
-    List<AchievmentsItem> ldr;
+    List<AchievmentsItem> rows;
 
     static AchievmentsList I_;
 
     public void ClaimAll() {
-        foreach(var x in ldr.ToArray()) {
+        foreach(var x in rows.ToArray()) {
             // Claiming advances the tier or replaces the quest, and that updates pastille through
-            // foo. The loop therefore repeats until nothing stays claimable or the row is removed.
-            while(x.pastille && ldr.Contains(x)) {
+            // ShowProgress. The loop therefore repeats until nothing stays claimable or the row is removed.
+            while(x.pastille && rows.Contains(x)) {
                 if(x.quest) {
                     // Quest rows come after the items.Length achievement rows, so subtracting
                     // items.Length gives the quest slot.
@@ -136,7 +136,7 @@ public class AchievmentsList : MonoBehaviour {
 
     void OnEnable() {
         // The rows and their listeners are made once; the listeners keep them up to date.
-        if(ldr != null) return;
+        if(rows != null) return;
         var quests_index = achievment_quest_indexes.ConvertAll(x => x.f);
         var quests_start = achievment_quest_start.ConvertAll(x => x.f);
         var quests_goal_level = achievment_quest_goal.ConvertAll(x => x.f);
@@ -144,17 +144,17 @@ public class AchievmentsList : MonoBehaviour {
         // The number of quest rows is capped by both the number of saved slots and the number of
         // eligible achievements.
         int quests = Mathf.Min(quests_index.Count, HowManyNewQuest(-1));
-        ldr = new List<AchievmentsItem>();
+        rows = new List<AchievmentsItem>();
         // The prefab itself serves as row 0, and the rest are clones of it.
-        ldr.Add(prefab.GetComponent<AchievmentsItem>());
+        rows.Add(prefab.GetComponent<AchievmentsItem>());
         for(int i = 1; i < items.Length + quests; i++) {
             var go = Instantiate(prefab);
             go.transform.SetParent(prefab.transform.parent);
             go.transform.localPosition = Vector3.zero;
             go.transform.localScale = Vector3.one;
-            var dr = go.GetComponent<AchievmentsItem>();
+            var row = go.GetComponent<AchievmentsItem>();
 
-            ldr.Add(dr);
+            rows.Add(row);
         }
         for(int e = 0; e < items.Length + quests; e++) {
             int indice = e;
@@ -171,87 +171,87 @@ public class AchievmentsList : MonoBehaviour {
             var item = items[quest ? quests_index[indiceQuest].val : indice];
             int startValue = quest ? quests_start[indiceQuest].val : 0;
 
-            var dr = ldr[indice];
-            dr.al = this;
-            dr.indice = indice;
-            dr.indiceItem = quest ? quests_index[indiceQuest].val : indice;
-            dr.startthisquest = startValue;
-            dr.goal_level = quest ? quests_goal_level[indiceQuest].val : achievment_Rang.f[indice];
-            dr.quest = quest;
+            var row = rows[indice];
+            row.al = this;
+            row.indice = indice;
+            row.indiceItem = quest ? quests_index[indiceQuest].val : indice;
+            row.startthisquest = startValue;
+            row.goal_level = quest ? quests_goal_level[indiceQuest].val : achievment_Rang.f[indice];
+            row.quest = quest;
             // Quests are laid out at the top, and the achievement rows are shifted down below
             // them.
-            dr.Shape(quest ? indice - items.Length : indice + quests);
+            row.Shape(quest ? indice - items.Length : indice + quests);
             if(quest) {
-                dr.btn.onClick.AddListener(() => {
+                row.btn.onClick.AddListener(() => {
                     unlockQuest(indice, quests_index[indiceQuest], quests_start[indiceQuest], quests_goal_level[indiceQuest]);
                 });
             } else {
-                dr.btn.onClick.AddListener(() => {
+                row.btn.onClick.AddListener(() => {
                     unlock(indice, item);
                 });
             }
-            dr.foo(indice, item, item.pref.f.val - startValue, quest);
+            row.ShowProgress(indice, item, item.pref.f.val - startValue, quest);
 
-            GameObject.Destroy(dr.cheatCode);
+            GameObject.Destroy(row.cheatCode);
 
             if(!quest) {
                 achievment_Rang.f.onchange += (indice2, _val) => {
                     if(indice == indice2) {
-                        dr.foo(indice, item, item.pref.f.val, quest);
+                        row.ShowProgress(indice, item, item.pref.f.val, quest);
                     }
                 };
             }
-            item.pref.f.onchange += dr.changedPrefVal;
+            item.pref.f.onchange += row.changedPrefVal;
         }
         GlobalSize();
         PastilleAchievments.Up();
     }
 
     void GlobalSize() {
-        var x = ldr[0].transform.parent.GetComponent<RectTransform>();
+        var x = rows[0].transform.parent.GetComponent<RectTransform>();
         x.anchorMin = new Vector2(0, 1);
         x.anchorMax = new Vector2(1, 1);
-        x.sizeDelta = new Vector2(0, itemsHeight * ldr.Count);
+        x.sizeDelta = new Vector2(0, itemsHeight * rows.Count);
     }
 
     void unlockQuest(int indice, PlayerPreference index, PlayerPreference startVal, PlayerPreference quests_goal_level) {
         Debug.Log("Unlock Quest " + indice);
 
-        items[index.val].pref.f.onchange -= ldr[indice].changedPrefVal;
-        ldr[indice].ToGo(0);
+        items[index.val].pref.f.onchange -= rows[indice].changedPrefVal;
+        rows[indice].ToGo(0);
         int number = items[index.val].values[quests_goal_level.val];
         money.f.val += collect(number);
         int index2 = PickNewQuest(index.val);
         if(index2 == -1) {
             // With no replacement available, the row is removed. The rows after it shift down by
-            // one, so indices captured in the click listeners no longer match ldr.
-            ldr[indice].startthisquest = startVal.val = items[index.val].pref.f.val;
-            GameObject.Destroy(ldr[indice].gameObject);
-            ldr.RemoveAt(indice);
-            for(int i=0;i<ldr.Count;i++) {
-                ldr[i].Shape(i);
+            // one, so indices captured in the click listeners no longer match rows.
+            rows[indice].startthisquest = startVal.val = items[index.val].pref.f.val;
+            GameObject.Destroy(rows[indice].gameObject);
+            rows.RemoveAt(indice);
+            for(int i=0;i<rows.Count;i++) {
+                rows[i].Shape(i);
             }
             GlobalSize();
         } else {
             index.val = index2;
-            ldr[indice].startthisquest = startVal.val = items[index.val].pref.f.val;
+            rows[indice].startthisquest = startVal.val = items[index.val].pref.f.val;
             // The new goal tier is picked in the range [1, rank-2], because Random.Range with ints
             // excludes its upper bound.
-            quests_goal_level.val = ldr[indice].goal_level = UnityEngine.Random.Range(1, achievment_Rang.f[index2] - 1);
-            ldr[indice].indiceItem = index.val;
-            items[index.val].pref.f.onchange += ldr[indice].changedPrefVal;
-            ldr[indice].foo(indice, items[index.val], 0, true);
+            quests_goal_level.val = rows[indice].goal_level = UnityEngine.Random.Range(1, achievment_Rang.f[index2] - 1);
+            rows[indice].indiceItem = index.val;
+            items[index.val].pref.f.onchange += rows[indice].changedPrefVal;
+            rows[indice].ShowProgress(indice, items[index.val], 0, true);
         }
     }
 
     void unlock(int indice, Item item) {
-        ldr[indice].ToGo(0);
+        rows[indice].ToGo(0);
 
         PluginScript.Instance.track("Achievements/Claim/" + indice.ToString("D3") + "/" + achievment_Rang.f[indice].ToString("D5"));
 
         int number = item.values[achievment_Rang.f[indice]];
         money.f.val += collect(number);
-        // Bumping the rank fires onchange, and that refreshes the row through foo.
+        // Bumping the rank fires onchange, and that refreshes the row through ShowProgress.
         achievment_Rang.f[indice]++;
     }
 
@@ -264,7 +264,7 @@ public class AchievmentsList : MonoBehaviour {
 
     public bool pastille {
         get {
-            return ldr != null && ldr.Exists(i => i.pastille);
+            return rows != null && rows.Exists(i => i.pastille);
         }
     }
 }

@@ -43,12 +43,12 @@ public class MyCloud : Cloud.DataBag {
 	/// a tie the local data is kept.
 	/// </summary>
 	public override bool OverrideValues(
-			byte[] datasss,
+			byte[] datas,
 			Dictionary<string, int> offsets,
 			Dictionary<string, int> lengths) {
 		// Reads a 4-byte int at the key's offset. A missing key throws, and so does a buffer
 		// shorter than offset plus 4.
-		int v = BitConverter.ToInt32(datasss, offsets["achi_count_total_games"]);
+		int v = BitConverter.ToInt32(datas, offsets["achi_count_total_games"]);
 		return v > Data.I.achi_count_total_games.val;
 	}
 	/// <summary>
