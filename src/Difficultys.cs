@@ -23,7 +23,7 @@ public class Difficultys : MonoBehaviour {
         }
 
         for(int ii=0; ii<nbr_difficulties; ii++) {       // on setup ces éléments;
-            difficultys[ii].init(ii, this);// etape 2
+            difficultys[ii].init(ii, this);
         }
     }
 

@@ -1131,7 +1131,6 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 		if (s == null || expected == 0) {
 			return true;
 		}
-		// Part of a level's key string, e.g. 2-005-017.
 		s.sprite = expected == 0 ? spriteNeutral : expected == sum ? spriteOK : expected < sum ? spriteNOK : spriteNeutral;
 		return expected == sum;
 	}
@@ -1140,6 +1139,7 @@ public partial class Game : MonoBehaviour, CommonAnalytics.LevelIdentifier
 	{
 		int pack = Data.I.currentDifficulty.val;
 		int level = Data.I.currentPack [pack];
+		// Part of a level's key string, e.g. 2-005-017.
 		return pack.ToString("D1")+"-"+level.ToString("D3")+"-"+Data.I.currentLevel[pack, level].ToString("D3");
 	}
 
