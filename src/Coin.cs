@@ -9,12 +9,12 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
     /// <summary>
     /// Lazily cached because the text child is also needed in edit mode, before Start has run.
     /// </summary>
-    UnityEngine.UI.Text cointTxt_;
-    UnityEngine.UI.Text cointTxt {
+    UnityEngine.UI.Text coinTxt_;
+    UnityEngine.UI.Text coinTxt {
         get {
-            if(!cointTxt_)
-                cointTxt_ = GetComponentInChildren<UnityEngine.UI.Text>(true);
-            return cointTxt_;
+            if(!coinTxt_)
+                coinTxt_ = GetComponentInChildren<UnityEngine.UI.Text>(true);
+            return coinTxt_;
         }
     }
 
@@ -42,9 +42,9 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
         exCellSize = c && c.g ? c.g.sizeCell : 0;
         // A huge line spacing with horizontal overflow keeps the number on a single line, whatever
         // the width.
-        cointTxt.lineSpacing = 1000;
-        cointTxt.horizontalOverflow = HorizontalWrapMode.Overflow; // Wrap and // Overflow
-        cointTxt.fontSize = c && c.g
+        coinTxt.lineSpacing = 1000;
+        coinTxt.horizontalOverflow = HorizontalWrapMode.Overflow; // Wrap and // Overflow
+        coinTxt.fontSize = c && c.g
             ? Mathf.RoundToInt(g.sizeCell / 3)
             : g.coins == null ? 80 : Mathf.Min(80, 320 / g.coins.Count);
     }
@@ -174,7 +174,7 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
             origPieceTransform = transform.parent;
             img = GetComponentInChildren<Image>();
             spaceForDrag = GameObject.Find("spaceForDrag").transform;
-            cointTxt.text = "" + value;
+            coinTxt.text = "" + value;
             gameObject.name = "coin" + value;
             transform.parent.gameObject.name = "coin" + value;
             img.sprite = Data.I.coins_sprites[indice % 6];
@@ -182,7 +182,7 @@ public class Coin : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHand
             img.color = Data.I.coins_colors[(int)Mathf.Log(value)];
         } else {
             // Pour s'adapter à la taille des cases de jeu
-            if(cointTxt.fontSize == 0 || (c && exCellSize != c.g.sizeCell))
+            if(coinTxt.fontSize == 0 || (c && exCellSize != c.g.sizeCell))
                 ReFontSize();
         }
     }
