@@ -75,7 +75,8 @@ public class AchievmentsList : MonoBehaviour {
     public void ClaimAll() {
         foreach(var x in rows.ToArray()) {
             // Claiming advances the tier or replaces the quest, and that updates pastille through
-            // ShowProgress. The loop therefore repeats until nothing stays claimable or the row is removed.
+            // ShowProgress. The loop therefore repeats until nothing stays claimable or the row is
+            // removed.
             while(x.pastille && rows.Contains(x)) {
                 if(x.quest) {
                     // Quest rows come after the items.Length achievement rows, so subtracting
